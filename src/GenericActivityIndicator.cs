@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class GenericActivityIndicator {
+	public void Show (string message){
+	}
+
+	public void Hide () {
+	}
+}
