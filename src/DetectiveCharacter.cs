@@ -1,0 +1,5 @@
+public enum DetectiveCharacter
+{
+	SNOOPY,
+	SPIKE,
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+// A bitmap font imported from an .fnt file.
+public class ImportFNT : MonoBehaviour
+{
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+// An item that a Manager holds.
+public class ManagedItem : MonoBehaviour
+{
+}
