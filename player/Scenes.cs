@@ -12,6 +12,9 @@ public static class Scenes
 	static readonly string[] CANDY_KINDS = { "", "Wrapped ", "SmallBomb ", "BigBomb ", "ColourBomb ", "Gobstopper " };
 	static readonly string[] BLOCKERS = { "Meringe", "Meringe2", "Meringe3", "IceBomb", "IceBombTriggered", "BoardBomb", "BoardBombTriggered", "Liquorice", "FortuneCookie", "CostumeContainer", "MetalWall", "PawPrint" };
 
+	// The map's art is drawn one image pixel a screen pixel at 640 x 960, where the map camera shows 1.8 units.
+	const float MAP_ART_SCALE = 1.8f / 960 * 100;
+
 	static GameObject s_boot;
 	static List<GameObject> s_roots = new List<GameObject>();
 	static Transform s_prefabs;
@@ -83,7 +86,9 @@ public static class Scenes
 			GameObject itemObject = Node(levelsRoot, "Map " + (m + 1), Vector3.zero);
 			MapItem item = itemObject.AddComponent<MapItem>();
 			item.m_background = Animation(itemObject.transform, "Background", "map" + (m + 1));
+			item.m_background.transform.localScale = new Vector3(MAP_ART_SCALE, MAP_ART_SCALE, 1);
 			item.m_path = Animation(itemObject.transform, "Path", "path");
+			item.m_path.transform.localScale = new Vector3(MAP_ART_SCALE, MAP_ART_SCALE, 1);
 			item.m_path.gameObject.SetActive(false);
 			item.m_character = Animation(itemObject.transform, "Character", "character");
 			item.m_sidekickPos = Node(itemObject.transform, "SidekickPos", new Vector3(m % 2 == 0 ? 0.35f : -0.35f, -0.6f, 0));
@@ -95,13 +100,13 @@ public static class Scenes
 			}
 			manager.m_items.Add(item);
 		}
-		manager.m_unlockedLevelPrefab = LevelButton("Unlocked level", 0.026f);
-		manager.m_finishedLevelPrefab = LevelButton("Finished level", 0.0225f);
-		manager.m_aheadLevelPrefab = LevelButton("Level ahead", 0.0225f);
+		manager.m_unlockedLevelPrefab = LevelButton("Unlocked level", 0.14f);
+		manager.m_finishedLevelPrefab = LevelButton("Finished level", 0.12f);
+		manager.m_aheadLevelPrefab = LevelButton("Level ahead", 0.12f);
 		manager.m_facebookIconPrefab = Quad(s_prefabs, "Face", 0.06f, 0.06f, Vector3.zero);
 
 		manager.m_snoopy = Animation(root.transform, "Snoopy", "snoopy");
-		AddQuad(manager.m_snoopy.gameObject, 0.2f, 0.25f);
+		AddQuad(manager.m_snoopy.gameObject, 0.15f, 0.2f);
 		manager.m_snoopy.gameObject.AddComponent<RandomAnim>();
 		manager.m_snoopy.gameObject.AddComponent<ClickableAnimation>();
 		manager.m_woodstock = Animation(root.transform, "Woodstock", "woodstock");
@@ -249,7 +254,7 @@ public static class Scenes
 	{
 		GameObject button = Quad(s_prefabs, name, size, size, Vector3.zero);
 		SelectLevel level = button.AddComponent<SelectLevel>();
-		level.m_text = Text(button.transform, "", 0.004f);
+		level.m_text = Text(button.transform, "", 0.02f);
 		level.m_stars = new GameObject[3];
 		for (int i = 0; i < 3; ++i)
 		{

@@ -83,6 +83,7 @@ public class AnimationManager : MonoBehaviour
 				newPart.AddComponent<MeshFilter>().mesh = new Mesh();
 				newPart.AddComponent<Renderer>();
 				newPart.transform.parent = transform;
+				newPart.transform.localScale = Vector3.one;
 				m_parts.Add(newPart);
 			}
 			GameObject part = m_parts[i];

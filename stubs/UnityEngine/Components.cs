@@ -86,22 +86,27 @@ namespace UnityEngine
 					localPosition = value;
 					return;
 				}
-				Vector3 s = m_parent.lossyScale;
-				Vector3 d = value - m_parent.position;
-				localPosition = new Vector3(d.x / s.x, d.y / s.y, d.z / s.z);
+				localPosition = Divide(value - m_parent.position, m_parent.lossyScale);
 			}
 		}
 
-		// Setting the parent keeps the world position, as Unity does.
+		// Setting the parent keeps the world position and scale, as Unity does.
 		public Transform parent
 		{
 			get { return m_parent; }
 			set
 			{
 				Vector3 world = position;
+				Vector3 scale = lossyScale;
 				SetParent(value);
 				position = world;
+				localScale = value == null ? scale : Divide(scale, value.lossyScale);
 			}
+		}
+
+		static Vector3 Divide(Vector3 a, Vector3 b)
+		{
+			return new Vector3(a.x / b.x, a.y / b.y, a.z / b.z);
 		}
 
 		internal void SetParent(Transform value)
