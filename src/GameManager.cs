@@ -3,37 +3,13 @@ using System;
 using System.Collections.Generic;
 
 // The game's services: purchases to register, notifications, and the player's game on the server.
-// Kept across scenes on the boot object.
-public class GameManager : MonoBehaviour
+public class GameManager : SingletonManager<GameManager>
 {
-	public static GameManager Instance;
-
 	public string[] m_iapItems;
 	public List<HelpRequestData> m_helpRequests = new List<HelpRequestData>();
 	public List<HelpRequestData> m_validatedHelpRequests = new List<HelpRequestData>();
 
-	bool m_isInit;
 	string m_lastSavedGame;
-
-	void Awake()
-	{
-		Instance = this;
-	}
-
-	void Start()
-	{
-		m_isInit = true;
-	}
-
-	public bool IsInit()
-	{
-		return m_isInit;
-	}
-
-	public void Log(string msg)
-	{
-		Debug.Log("GameManager: " + msg);
-	}
 
 	// Registers the IAP items with the store once per install, or again when forced.
 	public void CheckRegisteredItems(bool force)
