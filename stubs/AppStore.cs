@@ -5,18 +5,11 @@ using System.Collections.Generic;
 
 public static class AppStore
 {
-	static readonly HashSet<string> s_registered = new HashSet<string>();
 	static readonly HashSet<string> s_owned = new HashSet<string>();
 
 	public static void RegisterItems(string[] productIds)
 	{
-		s_registered.UnionWith(productIds);
 		Console.WriteLine("Store: registered " + string.Join(", ", productIds));
-	}
-
-	public static bool IsRegistered(string productId)
-	{
-		return s_registered.Contains(productId);
 	}
 
 	// Consumes the purchase of that item: false unless it is owned.

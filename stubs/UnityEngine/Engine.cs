@@ -9,14 +9,14 @@ namespace UnityEngine
 {
 	public static class Engine
 	{
-		public class Invocation
+		internal class Invocation
 		{
 			public MonoBehaviour target;
 			public string method;
 			public float time;
 		}
 
-		public class Routine
+		internal class Routine
 		{
 			public MonoBehaviour owner;
 			public IEnumerator routine;
@@ -205,12 +205,12 @@ namespace UnityEngine
 				DestroyNow(child.gameObject);
 			}
 			go.transform.SetParent(null);
+			objects.Remove(go);
 			go.m_destroyed = true;
 			foreach (Component c in go.m_components)
 			{
 				c.m_destroyed = true;
 			}
-			objects.Remove(go);
 		}
 	}
 }
