@@ -3,6 +3,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 
 namespace UnityEngine
@@ -43,11 +44,11 @@ namespace UnityEngine
 			Time.time += deltaTime;
 			Input.NextFrame();
 			List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
-			foreach (GameObject go in objects.ToArray())
+			foreach (GameObject go in objects)
 			{
 				if (go.activeInHierarchy)
 				{
-					behaviours.AddRange(go.m_components.FindAll(c => c is MonoBehaviour).ConvertAll(c => (MonoBehaviour)c));
+					behaviours.AddRange(go.m_components.OfType<MonoBehaviour>());
 				}
 			}
 			foreach (MonoBehaviour b in behaviours)
