@@ -71,7 +71,7 @@ public class SelectLevel : MonoBehaviour
 
 	public bool IsClicked()
 	{
-		return m_selected && Input.GetMouseButtonUp(0) && UI.IsMouseOverButton(GetComponent<Renderer>(), 0, m_touchOffset);
+		return m_selected && Input.GetMouseButtonUp(0) && IsGettingTouch();
 	}
 
 	public void LaunchLevel()
