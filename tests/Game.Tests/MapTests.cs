@@ -207,8 +207,10 @@ public class MapTests : PlayerTest
 		Assert.Equal(MapButtons.GameState.PreGame2, Map.mapButtons.GetState());
 
 		Map.EnableCharacterOnMap(0, false);
-		Map.JoltCharacters();
 		Assert.Contains("########## ENABLE CHARACTER", Run());
+		Map.m_snoopy.FreezeAtFrame(1);
+		Map.JoltCharacters();
+		Assert.False(Map.m_snoopy.isPaused);
 		Object woodstock = Map.m_woodstock.resourceFile;
 		Run("key t");
 		Assert.NotSame(woodstock, Map.m_woodstock.resourceFile);
