@@ -18,6 +18,8 @@ public class SelectLevel : MonoBehaviour
 	int m_touchOffset;
 	bool m_selected;
 	GameObject m_faceIcon;
+	Vector3 m_placedScale;
+	bool m_isPlaced;
 
 	public void SetStars(int stars)
 	{
@@ -52,7 +54,7 @@ public class SelectLevel : MonoBehaviour
 
 	public bool IsGettingTouch()
 	{
-		return active && UI.IsMouseOverButton(GetComponent<Renderer>(), 0, m_touchOffset);
+		return active && trueLevelIndex <= PlayerProfile.progress && UI.IsMouseOverButton(GetComponent<Renderer>(), 0, m_touchOffset);
 	}
 
 	// Pixels from the mouse to the button's centre.
@@ -63,10 +65,16 @@ public class SelectLevel : MonoBehaviour
 		return new Vector3(mouse.x - centre.x, mouse.y - centre.y, 0).magnitude;
 	}
 
+	// Pressed, the button is 0.9 of the scale it was placed at on the map; released, that scale again.
 	public void ToggleSelect(bool select)
 	{
+		if (!m_isPlaced)
+		{
+			m_placedScale = transform.localScale;
+			m_isPlaced = true;
+		}
 		m_selected = select;
-		transform.localScale = select ? new Vector3(0.9f, 0.9f, 1) : Vector3.one;
+		transform.localScale = select ? new Vector3(m_placedScale.x * 0.9f, m_placedScale.y * 0.9f, m_placedScale.z) : m_placedScale;
 	}
 
 	public bool IsClicked()

@@ -86,6 +86,23 @@ public class MapTests : PlayerTest
 	}
 
 	[Fact]
+	public void ALockedLevelTakesNoTouchAndAPressKeepsTheButtonsPlacedSize()
+	{
+		LoadMap(3);
+		Transform unlocked = Buttons(0)[2].transform;
+		Vector3 placed = unlocked.localScale;
+		Run(Click(Buttons(0)[3].gameObject.renderer));
+		Assert.Null(LevelStateMachine.levelFileName);
+		Assert.Equal(MapButtons.GameState.Default, Map.mapButtons.GetState());
+		Assert.Equal(placed, unlocked.localScale);
+
+		Input.mousePosition = Camera.main.WorldToScreenPoint(unlocked.gameObject.renderer.bounds.center);
+		Input.SetMouseButton(true);
+		Engine.Step(1 / 30.0f);
+		Assert.Equal(placed.x * 0.9f, unlocked.localScale.x, 4);
+	}
+
+	[Fact]
 	public void TheLevelAfterTheBlockerShowsTheBlocker()
 	{
 		PlayerPrefs.SetInt("blockerLevel", 2);
