@@ -15,7 +15,7 @@ public class LevelStateMachine : MonoBehaviour
 		if (nJelly == 0)
 		{
 			Debug.Log("Level " + levelIndex + " won");
-			if (levelIndex == PlayerProfile.progress)
+			if (levelIndex >= PlayerProfile.progress)
 			{
 				PlayerProfile.progress = levelIndex + 1;
 			}

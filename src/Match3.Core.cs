@@ -336,7 +336,7 @@ public partial class Match3 : MonoBehaviour
 		return busy;
 	}
 
-	// Candies fall into the empty cells below them (through the fall-through boundaries), and the spawn points drop new ones.
+	// Candies fall into the empty cells below them (through the fall-through boundaries), and the spawn points drop new ones from just above them.
 	bool Fall()
 	{
 		bool moved = false;
@@ -366,6 +366,7 @@ public partial class Match3 : MonoBehaviour
 					GetCandy(pos).type = (CandyType)Random.Range(1, 7);
 					GetCandy(pos).modifier = CandyModifier.None;
 					GetCandy(pos).animateOnAwake = true;
+					GetCandy(pos).obj.transform.position = IndexToWorld(new Int2(pos.x, pos.y - 1));
 					CreateCandyModel(pos, SWAP_DURATION);
 					again = moved = true;
 				}

@@ -50,8 +50,9 @@ public class BoardTests : PlayerTest
 		Assert.Empty(Models(Candy(2, 3).obj));
 		Assert.Equal(new[] { "Green" }, Models(Candy(1, 1).obj));
 		Assert.Equal(new[] { "Grid cell 21", "Ice" }, Models(Board.GetMask(new Match3.Int2(1, 1)).obj));
-		Assert.Equal(new[] { "Border 3", "Jelly", "Ice" }, Models(Board.GetMask(new Match3.Int2(2, 2)).obj));
-		Assert.Equal(new[] { "Grid cell 21", "Jelly2", "Ice" }, Models(Board.GetMask(new Match3.Int2(4, 2)).obj));
+		Assert.Equal(new[] { "Border 3" }, Models(Board.GetMask(new Match3.Int2(2, 2)).obj));
+		Assert.Equal(new[] { "Grid cell 21", "Jelly", "Ice" }, Models(Board.GetMask(new Match3.Int2(2, 5)).obj));
+		Assert.Equal(new[] { "Grid cell 21", "Jelly2", "Ice" }, Models(Board.GetMask(new Match3.Int2(4, 5)).obj));
 		Assert.Equal(new[] { "Border 0", "Border 2" }, Models(Board.GetMask(new Match3.Int2(1, 0)).obj));
 		Assert.Empty(Models(Board.GetMask(new Match3.Int2(0, 0)).obj));
 		Assert.Equal(new[] { "Jelly" }, Models(Board.GetMask(new Match3.Int2(1, 4)).obj).FindAll(m => m.StartsWith("J")));
@@ -80,6 +81,8 @@ public class BoardTests : PlayerTest
 
 		Match3.Candy above = Candy(0, 2);
 		Assert.Contains("Match3: move 2,3 - 2,4", Swap(2, 3, 2, 4));
+		Run("wait 0.3");
+		Assert.True(Candy(0, 0).obj.transform.position.y > Board.GetMask(new Match3.Int2(0, 0)).obj.transform.position.y);
 		Run("wait 10");
 		Assert.Equal(Match3.MaskType.Jelly1, Mask(0, 3));
 		Assert.Equal(Match3.MaskType.None, Mask(1, 3));
@@ -95,6 +98,37 @@ public class BoardTests : PlayerTest
 			}
 		}
 		AssertNoLine();
+	}
+
+	// Each shipped level has a move on its first board, and no jelly under a blocker that is never destroyed.
+	[Theory]
+	[InlineData("level_jelly")]
+	[InlineData("level_ice")]
+	[InlineData("level_blockers")]
+	[InlineData("level_bombs")]
+	public void EachLevelStartsWithAMoveAndNoJellyUnderAMetalWall(string level)
+	{
+		Play(level);
+		string log = "";
+		for (int y = 0; y < Board.nY; ++y)
+		{
+			for (int x = 0; x < Board.nX; ++x)
+			{
+				if (Candy(x, y).modifier == Match3.CandyModifier.MetalWall)
+				{
+					Assert.Equal(Match3.MaskType.None, Mask(x, y));
+				}
+				if (x + 1 < Board.nX && !log.Contains("Match3: move"))
+				{
+					log = Swap(x, y, x + 1, y);
+				}
+				if (y + 1 < Board.nY && !log.Contains("Match3: move"))
+				{
+					log = Swap(x, y, x, y + 1);
+				}
+			}
+		}
+		Assert.Contains("Match3: move", log);
 	}
 
 	[Fact]
@@ -163,7 +197,7 @@ public class BoardTests : PlayerTest
 	[Fact]
 	public void BlockersBesideALineLoseALayer()
 	{
-		Play("level_blockers");
+		Play("board_blockers");
 		Swap(2, 2, 3, 2);
 		Run("wait 10");
 		Assert.Equal(Match3.CandyModifier.Meringe, Candy(1, 1).modifier);
@@ -191,8 +225,6 @@ public class BoardTests : PlayerTest
 	[Fact]
 	public void ClearingTheLastJellyWinsTheLevel()
 	{
-		PlayerPrefs.SetInt("progress", 1);
-		PlayerProfile.Load();
 		Play("board_win");
 		Swap(2, 2, 3, 2);
 		string log = Run("wait 3");
