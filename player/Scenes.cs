@@ -217,14 +217,14 @@ public static class Scenes
 		float w = width / 2;
 		float h = height / 2;
 		node.AddComponent<MeshFilter>().mesh = new Mesh { vertices = new Vector3[] { new Vector3(-w, -h, 0), new Vector3(w, -h, 0), new Vector3(w, h, 0), new Vector3(-w, h, 0) } };
-		node.AddComponent<Renderer>();
+		node.AddComponent<MeshRenderer>();
 	}
 
 	static BitmapText Text(Transform parent, string text, float advance)
 	{
 		GameObject node = Node(parent, parent.name + " text", new Vector3(0, 0, -0.01f));
 		node.AddComponent<MeshFilter>().mesh = new Mesh();
-		node.AddComponent<Renderer>();
+		node.AddComponent<MeshRenderer>();
 		BitmapText bitmapText = node.AddComponent<BitmapText>();
 		bitmapText.text = text;
 		bitmapText.m_advance = advance;

@@ -81,7 +81,7 @@ public class AnimationManager : MonoBehaviour
 			{
 				GameObject newPart = new GameObject("part");
 				newPart.AddComponent<MeshFilter>().mesh = new Mesh();
-				newPart.AddComponent<Renderer>();
+				newPart.AddComponent<MeshRenderer>();
 				newPart.transform.parent = transform;
 				newPart.transform.localScale = Vector3.one;
 				m_parts.Add(newPart);

@@ -42,6 +42,7 @@ public class MapItem : ManagedItem
 	float uiScale = 1;
 
 	float lastSnoopyScale = 1;
+	int snoopyMargin;
 
 	public bool m_fbIconsPlaced;
 
@@ -96,7 +97,14 @@ public class MapItem : ManagedItem
 			RandomAnim r = MapManager.Instance.m_snoopy.gameObject.GetComponent<RandomAnim>();
 			float scale = 1;
 			MapManager.Instance.m_snoopy.SetScale(scale, true);
-			MapManager.Instance.m_woodstock.SetScale(scale, true);
+			if (MapManager.Instance.m_woodstock != null)
+			{
+				MapManager.Instance.m_woodstock.SetScale(scale, true);
+			}
+			if (m_snoopyButton != null)
+			{
+				m_snoopyButton.m_margin = snoopyMargin;
+			}
 			
 			if (r != null)
 			{
@@ -363,6 +371,7 @@ public class MapItem : ManagedItem
 							
 							if (m_snoopyButton != null)
 							{
+								snoopyMargin = m_snoopyButton.m_margin;
 								m_snoopyButton.m_margin = (int)(m_snoopyButton.m_margin * snoopyScale);
 							}
 							
@@ -394,14 +403,17 @@ public class MapItem : ManagedItem
 								pos2.x += 0.13f * lastSnoopyScale;
 							}
 							
-							MapManager.Instance.m_woodstock.gameObject.transform.position = pos2;
-							MapManager.Instance.m_woodstock.gameObject.transform.parent = MapManager.Instance.m_snoopy.transform;
-
-							if (PlayerProfile.itemWoodstock > 0)
+							if (MapManager.Instance.m_woodstock != null)
 							{
-								MapManager.Instance.m_woodstock.gameObject.SetActive(true);
-								MapManager.Instance.m_woodstock.vertexScale = snoopyScale;
-								MapManager.Instance.m_woodstock.SetScale(1.0f, false);
+								MapManager.Instance.m_woodstock.gameObject.transform.position = pos2;
+								MapManager.Instance.m_woodstock.gameObject.transform.parent = MapManager.Instance.m_snoopy.transform;
+
+								if (PlayerProfile.itemWoodstock > 0)
+								{
+									MapManager.Instance.m_woodstock.gameObject.SetActive(true);
+									MapManager.Instance.m_woodstock.vertexScale = snoopyScale;
+									MapManager.Instance.m_woodstock.SetScale(1.0f, false);
+								}
 							}
 						}
 						
@@ -536,7 +548,10 @@ public class MapItem : ManagedItem
 					if (m_lastButton != null)
 					{
 						m_lastButton.LaunchLevel();
-						mapButtons.SetState(MapButtons.GameState.PreGame2);
+						if (mapButtons != null)
+						{
+							mapButtons.SetState(MapButtons.GameState.PreGame2);
+						}
 					}
 				}
 			}

@@ -464,7 +464,7 @@ public class MapManager : Manager<MapItem>
 	}
 	private void Update()
 	{
-		if (Input.GetKeyDown("t"))
+		if (Input.GetKeyDown("t") && Instance.m_woodstock != null)
 		{
 			Instance.m_woodstock.SwitchAnimation(Instance.m_woodstock.resourceFile.name);
 		}
@@ -927,11 +927,11 @@ public class MapManager : Manager<MapItem>
 			m_lastLevel.LaunchLevel();
 			if (PlayerProfile.blockerLevel > PlayerProfile.progress)
 			{
-				LevelStateMachine.levelIndex = PlayerProfile.progress;
+				LevelStateMachine.levelIndex = Mathf.Min(PlayerProfile.progress, PlayerProfile.MAX_LEVEL);
 			}
 			else
 			{
-				LevelStateMachine.levelIndex = PlayerProfile.progress;
+				LevelStateMachine.levelIndex = Mathf.Min(PlayerProfile.progress, PlayerProfile.MAX_LEVEL);
 			}
 			LevelStateMachine.levelID = "" + LevelStateMachine.levelIndex;
 			

@@ -133,7 +133,7 @@ namespace UnityEngine
 		public Mesh mesh;
 	}
 
-	public class Renderer : Component
+	public abstract class Renderer : Component
 	{
 		// The box of the mesh's vertices, scaled and placed by the transform.
 		public Bounds bounds
@@ -159,6 +159,10 @@ namespace UnityEngine
 				return new Bounds(transform.position + (a + b) * 0.5f, size);
 			}
 		}
+	}
+
+	public sealed class MeshRenderer : Renderer
+	{
 	}
 
 	public sealed class Camera : Behaviour

@@ -74,6 +74,23 @@ public class MapTests : PlayerTest
 	}
 
 	[Fact]
+	public void UnlockingTheNextMapPlacesSnoopyThereAsBeforeWithoutWoodstock()
+	{
+		Run("screen 768 1024");
+		MapButtons.lastPlayedMapIndex = 0;
+		LoadMap(18);
+		ClickableAnimation snoopy = Map.m_snoopy.GetComponent<ClickableAnimation>();
+		int margin = snoopy.m_margin;
+		Map.m_woodstock = null;
+		Map.UnlockNextMap();
+		Run("wait 2");
+		Assert.Equal(1, Map.m_currentMap);
+		Assert.Same(Buttons(1)[2].transform.parent, Map.m_snoopy.transform.parent);
+		Assert.True(Map.m_snoopy.gameObject.activeInHierarchy);
+		Assert.Equal(margin, snoopy.m_margin);
+	}
+
+	[Fact]
 	public void ClickingAnUnlockedLevelLaunchesIt()
 	{
 		LoadMap(3);
@@ -222,6 +239,9 @@ public class MapTests : PlayerTest
 		Assert.Equal(5, LevelStateMachine.levelIndex);
 		Assert.Equal(Scenes.LevelFile(5), LevelStateMachine.levelFileName);
 		Assert.Equal(MapButtons.GameState.PreGame2, Map.mapButtons.GetState());
+		PlayerProfile.progress = 46;
+		Map.PlayLastLevel();
+		Assert.Equal(45, LevelStateMachine.levelIndex);
 
 		Map.EnableCharacterOnMap(0, false);
 		Assert.Contains("########## ENABLE CHARACTER", Run());
