@@ -484,7 +484,7 @@ public partial class Match3 : MonoBehaviour
 					// Clear any jelly under the blast
 					RemoveJellyAt( pos, p );
 					
-					if ( GetCandy( pos ).modifier != CandyModifier.EmptyCell )
+					if ( GetCandy( p ).modifier != CandyModifier.EmptyCell )
 					{
 						GetCandy( p ).destroyThis = true;
 					}
