@@ -28,8 +28,8 @@ public class FriendPlayerData
 	public string ToXML() {
 		string result = string.Empty;
 		
-		result += "<id>"+ id +"</id>\n";
-		result += "<name>"+ name +"</name>\n";
+		result += "<id>"+ System.Security.SecurityElement.Escape(id) +"</id>\n";
+		result += "<name>"+ System.Security.SecurityElement.Escape(name) +"</name>\n";
 		result += "<avatar>"+ (avatar != null ? avatar.name: string.Empty) +"</avatar>\n";
 		result += "<level>"+ level +"</level>\n";
 		result += "<stars>"+ stars +"</stars>\n";
