@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 
 // The core of the match-3 board: the level's cells, the player's moves and the cascade that follows.
-// The blasts, bombs, jelly, highlights and models are in Match3.cs and Match3.2.cs.
+// The blasts, bombs, jelly, highlights and models are in Match3.cs and Match3.Models.cs.
 public partial class Match3 : MonoBehaviour
 {
 	public class Int2
