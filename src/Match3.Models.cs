@@ -2,14 +2,14 @@ using UnityEngine;
 
 public partial class Match3 : MonoBehaviour {
 	#region Functions
-		private bool TriggerBombs(Match3.Int2 pos){
+		private bool TriggerBombs(Int2 pos){
 			bool isAnimationPlaying = false;
 
 
 			//Update small bomb
-			if(GetCandy(pos).modifier==Match3.CandyModifier.SmallBomb){
+			if(GetCandy(pos).modifier==CandyModifier.SmallBomb){
 				isAnimationPlaying = true;
-				GetCandy(pos).modifier=Match3.CandyModifier.None;
+				GetCandy(pos).modifier=CandyModifier.None;
 
 				SquareBlast(pos, 1);
 				GetCandy(pos).destroyThis = true;
@@ -24,10 +24,10 @@ public partial class Match3 : MonoBehaviour {
 			}
 
 			//Update big bomb
-			else if(GetCandy(pos).modifier==Match3.CandyModifier.BigBomb){
+			else if(GetCandy(pos).modifier==CandyModifier.BigBomb){
 				UnFreeze(pos);
 				isAnimationPlaying = true;
-				GetCandy(pos).modifier=Match3.CandyModifier.None;
+				GetCandy(pos).modifier=CandyModifier.None;
 
 				SquareBlast(pos, 2);
 				GetCandy(pos).destroyThis = true;
@@ -42,26 +42,26 @@ public partial class Match3 : MonoBehaviour {
 			}
 			
 			//Update colour bomb
-			else if(GetCandy(pos).modifier==Match3.CandyModifier.ColourBombWrapped){
+			else if(GetCandy(pos).modifier==CandyModifier.ColourBombWrapped){
 				UnFreeze(pos);
 				nextCBombDelay = 0;
 				cBombDelay = 0;
 				
 				isAnimationPlaying = true;
 				SetMajorityTarget();
-				PlayCBombAnim((Match3.CandyType)targetType);
-				colourBombPos = new Match3.Int2 (pos.x, pos.y);
-				GetCandy(pos).modifier=Match3.CandyModifier.None;
+				PlayCBombAnim((CandyType)targetType);
+				colourBombPos = new Int2 (pos.x, pos.y);
+				GetCandy(pos).modifier=CandyModifier.None;
 				DestroyCandy(pos);
 
 				ReArrayFcn(ColourBombBlast);
 			}
 			
 			//Update ice
-			else if(GetCandy(pos).modifier==Match3.CandyModifier.IceBombTriggered){
+			else if(GetCandy(pos).modifier==CandyModifier.IceBombTriggered){
 				UnFreeze(pos);
 				isAnimationPlaying = true;
-				GetCandy(pos).modifier=Match3.CandyModifier.None;
+				GetCandy(pos).modifier=CandyModifier.None;
 				IceBombBlast(pos);
 				UnFreeze(pos);
 				
@@ -69,10 +69,10 @@ public partial class Match3 : MonoBehaviour {
 			}
 			
 			//Update board bomb
-			else if(GetCandy(pos).modifier==Match3.CandyModifier.BoardBombTriggered){
+			else if(GetCandy(pos).modifier==CandyModifier.BoardBombTriggered){
 				UnFreeze(pos);
 				isAnimationPlaying = true;
-				GetCandy(pos).modifier=Match3.CandyModifier.None;
+				GetCandy(pos).modifier=CandyModifier.None;
 				BoardBombBlast(pos);
 				UnFreeze(pos);
 				
@@ -82,7 +82,7 @@ public partial class Match3 : MonoBehaviour {
 			return isAnimationPlaying;
 		}	
 	
-		private bool SearchAndDestroy(Match3.Int2 pos){
+		private bool SearchAndDestroy(Int2 pos){
 			bool hadMatches = false;
 			if(!GetCandy(pos).protectThis){
 				if(GetCandy(pos).destroyThis){
@@ -92,7 +92,7 @@ public partial class Match3 : MonoBehaviour {
 			}
 			if(IsDestroyedByNearbyMatch(pos)){
 				if(GetCandy(pos).matchNearby || GetCandy(pos).destroySpecial){
-					if(GetCandy(pos).modifier == Match3.CandyModifier.PawPrint){
+					if(GetCandy(pos).modifier == CandyModifier.PawPrint){
 						wasChocolateCleared = true;
 						nChocolate--;
 					}
@@ -104,31 +104,31 @@ public partial class Match3 : MonoBehaviour {
 			return hadMatches;
 		}
 	
-		private bool IsDestroyedByNearbyMatch(Match3.Int2 pos){
+		private bool IsDestroyedByNearbyMatch(Int2 pos){
 			bool returnVal = false;
 			switch(GetCandy(pos).modifier){
-			case Match3.CandyModifier.Meringe:
+			case CandyModifier.Meringe:
 				returnVal = true;
 				break;
-			case Match3.CandyModifier.Meringe2:
+			case CandyModifier.Meringe2:
 				returnVal = true;
 				break;
-			case Match3.CandyModifier.Meringe3:
+			case CandyModifier.Meringe3:
 				returnVal = true;
 				break;
-			case Match3.CandyModifier.Liquorice:
+			case CandyModifier.Liquorice:
 				returnVal = true;
 				break;
-			case Match3.CandyModifier.BoardBomb:
+			case CandyModifier.BoardBomb:
 				returnVal = true;
 				break;
-			case Match3.CandyModifier.IceBomb:
+			case CandyModifier.IceBomb:
 				returnVal = true;
 				break;
-			case Match3.CandyModifier.FortuneCookie:
+			case CandyModifier.FortuneCookie:
 				returnVal = true;
 				break;
-			case Match3.CandyModifier.CostumeContainer:
+			case CandyModifier.CostumeContainer:
 				returnVal = true;
 				break;
 			default:
@@ -137,9 +137,9 @@ public partial class Match3 : MonoBehaviour {
 			return returnVal;
 		}
 	
-		private bool IsDestroyedByNearbyBlast(Match3.Int2 pos){
+		private bool IsDestroyedByNearbyBlast(Int2 pos){
 			bool returnVal = false;
-			if(GetCandy(pos).modifier == Match3.CandyModifier.PawPrint){
+			if(GetCandy(pos).modifier == CandyModifier.PawPrint){
 				returnVal = true;
 			}
 			return returnVal;
@@ -148,7 +148,7 @@ public partial class Match3 : MonoBehaviour {
 			nextSuggestion = newTime;
 		}
 		
-		private void CreateCandyModel(Match3.Int2 pos, float delay = 0){
+		private void CreateCandyModel(Int2 pos, float delay = 0){
 			if(delay > 0.0f){
 				nextSuggestion = Time.time + delay + 1.75f;
 			}
@@ -168,7 +168,7 @@ public partial class Match3 : MonoBehaviour {
 				for(int i = 0; i < GetCandy(pos).obj.transform.childCount; i++){
 
 					// ensure chocolate isn't removed from the clone upon initialization
-					if(GetCandy(pos).modifier == Match3.CandyModifier.PawPrint){
+					if(GetCandy(pos).modifier == CandyModifier.PawPrint){
 						Transform child =  GetCandy(pos).obj.transform.GetChild(i);
 						if(child.gameObject.name.Contains("Paw") == true){
 							return;
@@ -185,7 +185,7 @@ public partial class Match3 : MonoBehaviour {
 
 				// Meranges
 				int incr=0;
-								if(GetCandy(pos).type != Match3.CandyType.None && GetCandy(pos).modifier == Match3.CandyModifier.Meringe && !IsBoundary(pos))
+								if(GetCandy(pos).type != CandyType.None && GetCandy(pos).modifier == CandyModifier.Meringe && !IsBoundary(pos))
 				{
 					mask_seed=true;
 				}
@@ -194,7 +194,7 @@ public partial class Match3 : MonoBehaviour {
 					incr=6;
 					mask_seed=true;
 				}
-				if(GetCandy(pos).type != Match3.CandyType.None && GetCandy(pos).modifier == Match3.CandyModifier.Gobstopper && !IsBoundary(pos))
+				if(GetCandy(pos).type != CandyType.None && GetCandy(pos).modifier == CandyModifier.Gobstopper && !IsBoundary(pos))
 				{
 					incr=21;
 					mask_seed=true;
@@ -243,7 +243,7 @@ public partial class Match3 : MonoBehaviour {
 				}
 				
 				// if the candy is wrapped, animate it
-				if(GetCandy(pos).modifier == Match3.CandyModifier.Wrapped){
+				if(GetCandy(pos).modifier == CandyModifier.Wrapped){
 					SineScaleCandy temp = candyMod.GetComponent<SineScaleCandy>();
 					if(temp){
 						//if in ice, disable the sine scaling
@@ -253,7 +253,7 @@ public partial class Match3 : MonoBehaviour {
 							temp.enabled = true;
 						}
 					}
-				} else if(GetCandy(pos).modifier == Match3.CandyModifier.Meringe){
+				} else if(GetCandy(pos).modifier == CandyModifier.Meringe){
 					//add random rotation for the meranges
 					candyMod.transform.GetChild(1).localRotation = GetCookieRotation(pos);
 					
@@ -264,7 +264,7 @@ public partial class Match3 : MonoBehaviour {
 						candyMod.transform.localScale = new Vector3(1f, 1f, 1f);
 					}
 
-				} else if(GetCandy(pos).modifier == Match3.CandyModifier.MetalWall){
+				} else if(GetCandy(pos).modifier == CandyModifier.MetalWall){
 					//iPhone 4 Scale
 					if(Screen.height<=700.0f*uiScale){
 						candyMod.transform.localScale = new Vector3(1f, 1f, 68.0f/74.0f);
@@ -272,14 +272,14 @@ public partial class Match3 : MonoBehaviour {
 						candyMod.transform.localScale = new Vector3(1f, 1f, 1f);
 					}
 
-				} else if(GetCandy(pos).modifier == Match3.CandyModifier.BoardBombTriggered){
+				} else if(GetCandy(pos).modifier == CandyModifier.BoardBombTriggered){
 					//shift half in z-value towards camera
 					candyMod.transform.position = candyMod.transform.position + new Vector3(0f, 0f, -0.05f*pos.x);
 				}
 			}
 		}
 
-		private Quaternion GetCookieRotation(Match3.Int2 pos){
+		private Quaternion GetCookieRotation(Int2 pos){
 			
 			float[] anglesY = new float[]{10,20,75,-13,-25,170,200,44,-44};
 			float[] anglesZ = new float[]{0, 0, 0, 180, 180, 0, 180, 0 ,0};
@@ -301,7 +301,7 @@ public partial class Match3 : MonoBehaviour {
 		}
 		
 	#region Mask
-		private void CreateMaskModel(Match3.Int2 pos){
+		private void CreateMaskModel(Int2 pos){
 			Vector3 a = new Vector3(90,0,0);
 			Quaternion rotation = Quaternion.Euler(a);
 			if(GetMask(pos).obj){
@@ -315,7 +315,7 @@ public partial class Match3 : MonoBehaviour {
 			int index = -1;
 			
 			// create grid model
-			Match3.Int2 maskModelPos = new Match3.Int2(pos.x, pos.y);
+			Int2 maskModelPos = new Int2(pos.x, pos.y);
 			CreateMaskDummy(pos);
 			bool hasNeighbours = false;
 			if(!IsBoundary(maskModelPos)){
@@ -371,10 +371,10 @@ public partial class Match3 : MonoBehaviour {
 
 				// Mask/Grid scale (for large model)
 				{
-					if(GetCandy(pos).modifier == Match3.CandyModifier.Meringe 
-						|| GetCandy(pos).modifier == Match3.CandyModifier.Meringe2 
-						|| GetCandy(pos).modifier == Match3.CandyModifier.Meringe3 
-						|| GetCandy(pos).modifier == Match3.CandyModifier.MetalWall)
+					if(GetCandy(pos).modifier == CandyModifier.Meringe 
+						|| GetCandy(pos).modifier == CandyModifier.Meringe2 
+						|| GetCandy(pos).modifier == CandyModifier.Meringe3 
+						|| GetCandy(pos).modifier == CandyModifier.MetalWall)
 					{	
 						if(GetCandy(pos).obj != null && GetCandy(pos).obj.transform.childCount>0){
 							//iPhone 4 Scale
@@ -647,7 +647,7 @@ public partial class Match3 : MonoBehaviour {
 			}
 		}
 		
-		public bool IsIce(Match3.Int2 pos){
+		public bool IsIce(Int2 pos){
 			bool isFound = false;
 			switch(GetMask(pos).type){
 			case MaskType.Ice:
@@ -665,10 +665,10 @@ public partial class Match3 : MonoBehaviour {
 			return isFound;
 		}
 		
-		private void SpawnBorderModel(Match3.Int2 pos, Match3.Int2 parentPos, int index){
+		private void SpawnBorderModel(Int2 pos, Int2 parentPos, int index){
 			SpawnBorderModel(pos, parentPos, index, 0);
 		}
-		private void SpawnBorderModel(Match3.Int2 pos, Match3.Int2 parentPos, int index, float zOffset){
+		private void SpawnBorderModel(Int2 pos, Int2 parentPos, int index, float zOffset){
 			Quaternion rotation = Quaternion.Euler(90, 90, 270);
 			
 			Vector3 offset = new Vector3(0, 0, 0.14f + zOffset);
@@ -696,13 +696,13 @@ public partial class Match3 : MonoBehaviour {
 		}
 		
 		// gets the grid cell model index for a given position on the level
-		private int GetGridIndex(Match3.Int2 pos){
+		private int GetGridIndex(Int2 pos){
 			int retVal = 21;//use a single model for grid
 			return retVal;
 
 		}
 		
-		private void SpawnBorderModelOld(Match3.Int2 pos, Match3.Int2 parentPos, int index, float theta){
+		private void SpawnBorderModelOld(Int2 pos, Int2 parentPos, int index, float theta){
 			Quaternion rotation = Quaternion.Euler(theta + 90, 90, 270);
 			
 			Vector3 offset = new Vector3(0, 0, 0.15f);
