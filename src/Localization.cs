@@ -8,9 +8,7 @@ public class Localization{
 	    // Loads a file of a given language
     public static void Load(string newPrefix)
     {
-        string prefixPath = newPrefix;
-
-        TextAsset languageFile = Resources.Load(prefixPath) as TextAsset;
+        TextAsset languageFile = Resources.Load(newPrefix) as TextAsset;
         string[] lines = languageFile.text.Split('\n');
 
 		switch (newPrefix){

@@ -103,8 +103,8 @@ public class MainMenu : MonoBehaviour {
 	}
 
 	
-	void EnableDefault(bool result) {
-		if (result) {
+	void EnableDefault(bool enable) {
+		if (enable) {
 
 		} else {
 

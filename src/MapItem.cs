@@ -230,7 +230,7 @@ public class MapItem : ManagedItem
 						Vector3 pos = new Vector3(meshes[dex].renderer.bounds.center.x, meshes[dex].renderer.bounds.center.y, transform.position.z - 0.2f);
 						
 						Vector3 screenSize = MapManager.Instance.m_mapCamera.WorldToScreenPoint(meshes[dex].renderer.bounds.max) - MapManager.Instance.m_mapCamera.WorldToScreenPoint(meshes[dex].renderer.bounds.min);
-						float screenScale = (float)screenSize.x / m_background.GetPackedImageInstance().GetSubImage(imageIndex).w * 1.0f;
+						float screenScale = screenSize.x / m_background.GetPackedImageInstance().GetSubImage(imageIndex).w;
 
 						GameObject levelButton = null;
 

@@ -365,7 +365,7 @@ public class MapManager : Manager<MapItem>
 		if (Screen.width > Screen.height)
 		{
 			orthographicSize = 0.9f * Screen.height / Screen.width;
-			ratio = Screen.width * 1.0f / Screen.height * 1.0f;
+			ratio = Screen.width * 1.0f / Screen.height;
 			
 			if (ratio > 1.5f)
 			{
@@ -391,7 +391,7 @@ public class MapManager : Manager<MapItem>
 		else
 		{
 			orthographicSize = 0.9f;
-			ratio = Screen.height * 1.0f / Screen.width * 1.0f;
+			ratio = Screen.height * 1.0f / Screen.width;
 			
 			orientation = m_portraitValues;
 			

@@ -39,8 +39,8 @@ public class MapScreenItem : MonoBehaviour
 			resizeTemp = m_3_2;	
 		}
 
-		resizeTemp.x = (m_reference.x * 1000.0f / Mathf.Max(Screen.width, Screen.height) * 1.0f) * UI.GetUIScale() ;
-		resizeTemp.y = (m_reference.y * 1000.0f / Mathf.Max(Screen.width, Screen.height) * 1.0f) * UI.GetUIScale() ;
+		resizeTemp.x = (m_reference.x * 1000.0f / Mathf.Max(Screen.width, Screen.height)) * UI.GetUIScale() ;
+		resizeTemp.y = (m_reference.y * 1000.0f / Mathf.Max(Screen.width, Screen.height)) * UI.GetUIScale() ;
 		
 		transform.localPosition = new Vector3(resizeTemp.x, resizeTemp.y, transform.localPosition.z);
 	}

@@ -406,13 +406,13 @@ public partial class Match3 : MonoBehaviour {
 
 				}
 				if(isPortrait){
-					UI.VertexScale(gridModel2.transform, xScale*1,vertexScale*1,vertexScale*1);
+					UI.VertexScale(gridModel2.transform, xScale,vertexScale,vertexScale);
 				} else {
 					//iPhone 4 Scale
 					if(screenHeight<=700.0f*uiScale){
-						UI.VertexScale(gridModel2.transform, xScale*1,vertexScale*1,vertexScale*68.0f/74.0f);
+						UI.VertexScale(gridModel2.transform, xScale,vertexScale,vertexScale*68.0f/74.0f);
 					} else {
-						UI.VertexScale(gridModel2.transform, xScale*1,vertexScale*1,vertexScale*1);
+						UI.VertexScale(gridModel2.transform, xScale,vertexScale,vertexScale);
 					}
 				}
 			}
@@ -682,13 +682,13 @@ public partial class Match3 : MonoBehaviour {
 			}
 			
 			if(isPortrait){
-				UI.VertexScale(gridModel.transform, xScale*1,vertexScale*1,vertexScale*1);
+				UI.VertexScale(gridModel.transform, xScale,vertexScale,vertexScale);
 			} else {
 				// iPhone 4 Scale
 				if(screenHeight<=700.0f*uiScale){
-					UI.VertexScale(gridModel.transform, xScale*1,vertexScale*1,vertexScale*68.0f/74.0f);
+					UI.VertexScale(gridModel.transform, xScale,vertexScale,vertexScale*68.0f/74.0f);
 				} else {
-					UI.VertexScale(gridModel.transform, xScale*1,vertexScale*1,vertexScale*1);
+					UI.VertexScale(gridModel.transform, xScale,vertexScale,vertexScale);
 				}
 			}
 
@@ -697,8 +697,7 @@ public partial class Match3 : MonoBehaviour {
 		
 		// gets the grid cell model index for a given position on the level
 		private int GetGridIndex(Int2 pos){
-			int retVal = 21;//use a single model for grid
-			return retVal;
+			return 21;//use a single model for grid
 
 		}
 		

@@ -424,17 +424,17 @@ public partial class Match3 : MonoBehaviour
 	void SetMajorityTarget()
 	{	
 		this.ArrayFcn( CountCandies );
-		int boom = 0;
+		int majority = 0;
 		int max = 0;
 		for (int i=0; i<6; i++)
 		{
 			if (nCandies[i]>max)
 			{
 				max = nCandies[i];
-				boom = i;
+				majority = i;
 			}
 		}
-		switch (boom)
+		switch (majority)
 		{
 		case 0:
 			targetType = CandyType.Red;
