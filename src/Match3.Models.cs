@@ -49,7 +49,7 @@ public partial class Match3 : MonoBehaviour {
 				
 				isAnimationPlaying = true;
 				SetMajorityTarget();
-				PlayCBombAnim((CandyType)targetType);
+				PlayCBombAnim(targetType);
 				colourBombPos = new Int2 (pos.x, pos.y);
 				GetCandy(pos).modifier=CandyModifier.None;
 				DestroyCandy(pos);
